@@ -1,0 +1,3 @@
+public enum MOOD {
+	BRAVE, CALM, CAREFUL, CHEERFUL
+}
