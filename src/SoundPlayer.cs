@@ -38,6 +38,9 @@ public class SoundPlayer : MonoBehaviour {
 		case "echo":
 			source.PlayOneShot(echo);
 			break;
+		case "victory":
+			source.PlayOneShot(win);
+			break;
 		}
 	}
 }
