@@ -9,7 +9,7 @@ namespace UnityEngine
 	public static class Engine
 	{
 		public const float FRAME_SECONDS = 0.05f;
-		internal const BindingFlags ALL_FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		internal const BindingFlags INSTANCE_MEMBERS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
 		// Root objects in hierarchy order, kept ones first; prefabs are not among them.
 		public static readonly List<GameObject> roots = new List<GameObject>();
@@ -182,7 +182,7 @@ namespace UnityEngine
 		// Calls a message method, private or public, as Unity does; an exception is logged.
 		static void Call(MonoBehaviour b, string method, params object[] args)
 		{
-			MethodInfo m = b.GetType().GetMethod(method, ALL_FIELDS);
+			MethodInfo m = b.GetType().GetMethod(method, INSTANCE_MEMBERS);
 			if (m == null) {
 				return;
 			}

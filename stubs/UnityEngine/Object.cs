@@ -82,7 +82,7 @@ namespace UnityEngine
 		static void CopyFields(Object source, Object copy, Dictionary<Object, Object> clones)
 		{
 			for (Type t = source.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType) {
-				foreach (var f in t.GetFields(Engine.ALL_FIELDS | System.Reflection.BindingFlags.DeclaredOnly)) {
+				foreach (var f in t.GetFields(Engine.INSTANCE_MEMBERS | System.Reflection.BindingFlags.DeclaredOnly)) {
 					object value = f.GetValue(source);
 					Object reference = value as Object;
 					if (reference != null && clones.ContainsKey(reference)) {
