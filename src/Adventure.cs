@@ -134,11 +134,16 @@ public class Adventure : MonoBehaviour {
 		current_hero = 0;
 		// If the first hero is knocked out, this steps forward to the first one still standing;
 		// the loop stops at the last index, so with everyone knocked out current_hero ends on the
-		// last hero.
+		// last hero and the challenge is lost.
 		if (party[0].ko) {
 			//Advance to the next non-KO'd hero.
 			while (current_hero < party.Count - 1 && party[current_hero].ko) {
 				current_hero++;
+			}
+			if (party[current_hero].ko) {
+				t_narration.text = "You fail! Resetting in 5 seconds.";
+				Invoke("Reset", 5.0f);
+				return;
 			}
 		}
 
@@ -301,8 +306,8 @@ public class Adventure : MonoBehaviour {
 
 	void AttackChallenge(Hero hero, int which_step, string skill) {
 
-		// skill_level only goes to the log; success depends on the roll against the step's
-		// difficulty plus any helper bonus.
+		// Success depends on the roll plus skill_level against the step's difficulty, plus any
+		// helper bonus.
 		int skill_level = hero.GetSkill(skill);
 		ChallengeStep step = challenge.steps [which_step];
 
@@ -315,18 +320,18 @@ public class Adventure : MonoBehaviour {
 			msg += party [current_hero].helper.name + " helps. ";
 		}
 
-		// Two six-sided dice give 2 to 12. For example, with difficulty 9 a roll of 7 fails alone,
-		// but with a helper bonus of 2 the sum 9 passes through the second branch.
+		// Two six-sided dice give 2 to 12. For example, with skill 1 and difficulty 10 a roll of 7
+		// fails alone, but with a helper bonus of 2 the sum 10 passes through the second branch.
 		int roll = Roll (2);
 		msg += " Rolled " + roll.ToString() + ". ";
 
 		bool is_pass = false;
 
-		if (roll >= step.difficulty) {
+		if (roll + skill_level >= step.difficulty) {
 			is_pass = true;
 			msg += "Success!";
 		}
-		else if (help && roll + party[current_hero].helper.GetHelperBonus(party[current_hero], skill) >= step.difficulty) {
+		else if (help && roll + skill_level + party[current_hero].helper.GetHelperBonus(party[current_hero], skill) >= step.difficulty) {
 			is_pass = true;
 			msg += " Not enough, but " + party[current_hero].helper.name + " helped solve it!";
 		}

@@ -215,6 +215,9 @@ public class AdventureManager : MonoBehaviour
 		bool can_continue = party.StartRound();
 		if (!can_continue) {
 			Debug.Log("Party has been defeated!");
+			narrator.Say("Your party has been defeated. Head back to town.");
+			panel_actions.SetActive(false);
+			button_failure.SetActive(true);
 			return;
 		}
 		ui_dirty = true;
@@ -320,12 +323,12 @@ public class AdventureManager : MonoBehaviour
 		int roll = Roll(2);
 		text = text + " Rolled " + roll + ". ";
 
-		bool success = (roll >= step.difficulty);
+		bool success = (roll + skill_val >= step.difficulty);
 		if (success) {
 			text += "Success!";
 		} else {
 			if ((has_helper) &&
-			    (roll + party.heroes[party.active_hero].helper.GetHelperBonus(
+			    (roll + skill_val + party.heroes[party.active_hero].helper.GetHelperBonus(
 						party.heroes[party.active_hero], skill) >= step.difficulty)) {
 				success = true;
 				text = text + " Not enough, but " + party.heroes

@@ -93,7 +93,7 @@ public class Hero : MonoBehaviour
 	public bool TakeStress(int n, bool as_helper = false)
 	{
 		stress = stress + n;
-		return stress < 10;
+		return stress < stress_max;
 	}
 
 	public void ReduceStress(int n = 0) {

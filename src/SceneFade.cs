@@ -24,7 +24,7 @@ public class SceneFade : MonoBehaviour{
 				Application.LoadLevel(scene_name);
 			} else{
 				Color temp = fade_black.color;
-				temp.a=Mathf.Lerp(0.0f, 255f, delay);
+				temp.a=Mathf.Lerp(0.0f, 1.0f, 1.0f-delay/delay_max);
 				fade_black.color=temp;
 			}
 		}

@@ -27,11 +27,13 @@ public class AdventureTests
 	public void StrikeTicksAStepOnSuccessAndGivesStressOnFailure()
 	{
 		Game.EnterAdventure();
-		Challenge.steps[0].difficulty = 2;
+		// The dice top out at 12: only Brann's skill passes 13.
+		Heroes[0].skills["Lore"] = 11;
+		Challenge.steps[0].difficulty = 13;
 		Game.Click("Strike");
-		Assert.Contains("[1] Silverleaf (Lore 2)\n[2] Garden goose (Might 5)\n[3] (Cancel)\n", Game.Screen);
+		Assert.Contains("[1] Silverleaf (Lore 13)\n[2] Garden goose (Might 5)\n[3] (Cancel)\n", Game.Screen);
 		Game.Click("Silverleaf");
-		Assert.Contains("[x] Find the silverleaf (Lore 2)\n", Game.Screen);
+		Assert.Contains("[x] Find the silverleaf (Lore 13)\n", Game.Screen);
 		Assert.Contains("Lyra's turn.", Narration);
 
 		Game.Click("Help");
@@ -47,14 +49,14 @@ public class AdventureTests
 	[Fact]
 	public void TheHelpersBonusCanSolveAStep()
 	{
-		// Rolls of 2 and 3 pass difficulty 4 only with the bonus: play until one comes.
+		// With Lyra's Lore 3, rolls of 2 and 3 pass difficulty 7 only with the bonus: play until one comes.
 		string narration = string.Empty;
 		for (int tries = 0; !narration.Contains("Not enough, but Brann helped solve it!"); tries++) {
 			Assert.True(tries < 300);
 			Game.Start("Adventure");
 			Game.Click("Help");
 			Game.Click("Lyra");
-			Challenge.steps[0].difficulty = 4;
+			Challenge.steps[0].difficulty = 7;
 			Game.Click("Strike");
 			Game.Click("Silverleaf");
 			Assert.True(Challenge.steps[0].passed);
@@ -90,6 +92,16 @@ public class AdventureTests
 		Assert.EndsWith("Tobin's turn.\n", Narration);
 		Game.Click("Help");
 		Assert.Contains("[1] (Cancel)\n", Game.Screen);
+	}
+
+	[Fact]
+	public void AKnockedOutPartyIsSentBackToTown()
+	{
+		Game.EnterAdventure();
+		Heroes.ForEach(h => h.ko = true);
+		Game.Click("Rest");
+		Assert.Contains("Your party has been defeated. Head back to town.", Narration);
+		Assert.EndsWith("town.\n[1] Back to Town\n[2] Reset\n", Game.Screen);
 	}
 
 	[Fact]

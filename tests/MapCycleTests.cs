@@ -39,18 +39,19 @@ public class MapCycleTests
 	{
 		StartDemo();
 		List<ChallengeStep> steps = Adventure.challenge.steps;
-		steps[0].difficulty = 2;
-		steps[1].difficulty = 15;
+		Adventure.party[0].skills[steps[0].skill] = 11;
+		steps[0].difficulty = 13;
+		steps[1].difficulty = 20;
 		Adventure.party[2].stress = 3;
 		Game.Click("Strike");
-		Assert.EndsWith("[1] " + steps[0].desc + " (" + steps[0].skill + " 2)\n[2] " + steps[1].desc + " (" +
-			steps[1].skill + " 15)\n[3] (Cancel)\n", Game.Screen);
+		Assert.EndsWith("[1] " + steps[0].desc + " (" + steps[0].skill + " 13)\n[2] " + steps[1].desc + " (" +
+			steps[1].skill + " 20)\n[3] (Cancel)\n", Game.Screen);
 		Game.Click("(Cancel)");
 		Assert.EndsWith("[1] Strike\n[2] Help\n[3] Rest\n", Game.Screen);
 		Game.Click("Strike");
 		Game.Click(steps[0].desc);
 		Assert.Contains("Success!\nLyra's turn.", Narration);
-		Assert.Contains(" 2)(Passed)\n", Game.Screen);
+		Assert.Contains(" 13)(Passed)\n", Game.Screen);
 
 		Game.Click("Help");
 		Assert.EndsWith("[1] Tobin\n[2] (Cancel)\n", Game.Screen);
@@ -98,6 +99,18 @@ public class MapCycleTests
 		Game.Click("Rest", false);
 		Game.Click("Rest", false);
 		Game.Seconds(5);
+		Assert.Equal("You fail! Resetting in 5 seconds.", Narration);
+		Game.Seconds(5);
+		Assert.Equal("Main", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void AKnockedOutPartyLosesAtTheNextRound()
+	{
+		StartDemo();
+		Adventure.party.ForEach(h => h.ko = true);
+		Game.Click("Rest", false);
+		Game.Seconds(5.1f);
 		Assert.Equal("You fail! Resetting in 5 seconds.", Narration);
 		Game.Seconds(5);
 		Assert.Equal("Main", Application.loadedLevelName);

@@ -62,7 +62,9 @@ public class TownTests
 	{
 		Game.Start("Town");
 		Game.Click("Title", false);
-		Game.Seconds(2.8f);
+		Game.Seconds(1.5f);
+		Assert.InRange(Game.Find<UnityEngine.UI.Image>("Scene Fade").color.a, 0.45f, 0.55f);
+		Game.Seconds(1.3f);
 		Assert.Equal("Town", Application.loadedLevelName);
 		Game.Seconds(0.4f);
 		Assert.Equal("Main", Application.loadedLevelName);
