@@ -130,10 +130,10 @@ public class AdventureManager : MonoBehaviour
 			skills.text = h.ListSkills() + "\n" + h.ShowMood();
 			portrait_mask.sprite = h.portrait;
 			is_active.SetActive(i == party.active_hero);
-			health.maxValue = (float) h.health_max;
-			stress.maxValue = (float) h.stress_max;
-			health.value = (float) h.health;
-			stress.value = (float) h.stress;
+			health.maxValue = h.health_max;
+			stress.maxValue = h.stress_max;
+			health.value = h.health;
+			stress.value = h.stress;
 			health_label.text = "Health: " + h.health.ToString() + "/" + h.health_max.ToString();
 			stress_label.text = "Stress: " + h.stress.ToString() + "/" + h.stress_max.ToString();
 		}
@@ -451,9 +451,8 @@ public class AdventureManager : MonoBehaviour
 		panel_list.SetActive(false);
 		Debug.Log("Picked step #" + n);
 
-		int step_number = n;
-		string skill = quest_book.active_challenge.steps[step_number].skill;
-		AttackChallenge(party.heroes[party.active_hero], step_number, skill);
+		string skill = quest_book.active_challenge.steps[n].skill;
+		AttackChallenge(party.heroes[party.active_hero], n, skill);
 	}
 
 	// Called in response to a player choice for which hero to help.
