@@ -73,9 +73,9 @@ public class Adventure : MonoBehaviour {
 		// The description is rebuilt from scratch on each call, so repeated refreshes don't pile
 		// up text.
 		t_description.text = challenge.description + "\n";
-		// A rounds value of -1 means no turn limit, so the count is left out; EndTurn uses the
-		// same marker.
-		if (challenge.rounds != -1) {
+		// A rounds value of NO_LIMIT means no turn limit, so the count is left out; EndTurn uses
+		// the same marker.
+		if (challenge.rounds != Challenge.NO_LIMIT) {
 			t_description.text += "You have " + challenge.rounds.ToString() + " turns. ";
 		}
 		t_description.text += "Challenge steps:";
@@ -481,7 +481,7 @@ public class Adventure : MonoBehaviour {
 		// Rounds are counted only when a limit is set, and the count lives on the challenge
 		// itself; with 3 rounds the third EndTurn brings it to 0 and triggers the loss instead of
 		// a new round.
-		if (challenge.rounds != -1) {
+		if (challenge.rounds != Challenge.NO_LIMIT) {
 			challenge.rounds--;
 			if (challenge.rounds == 0) {
 				t_narration.text = "You fail! Resetting in 5 seconds.";
