@@ -25,8 +25,8 @@ public class Party : MonoBehaviour
 		}
 
 		// Init heroes from children.
-		int child_last_index = transform.childCount;
-		for (int i = 0; i < child_last_index; i++) {
+		int child_count = transform.childCount;
+		for (int i = 0; i < child_count; i++) {
 			heroes.Add(transform.GetChild(i).GetComponent<Hero>());
 		}
 	}
